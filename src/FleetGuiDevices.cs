@@ -1,0 +1,6 @@
+namespace FleetServerManager
+{
+    public class FleetGuiDevices : System.Collections.ObjectModel.ObservableCollection<FleetGuiDevice>
+    {
+    }
+}

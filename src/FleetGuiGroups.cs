@@ -1,0 +1,6 @@
+namespace FleetServerManager
+{
+    public class FleetGuiGroups : System.Collections.ObjectModel.ObservableCollection<FleetGuiGroup>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace FleetServerManager
+{
+    public class FleetGuiNetworks : FleetCommon.ThreadSafeDictionary<Guid, FleetGuiNetwork>
+    {
+    }
+}

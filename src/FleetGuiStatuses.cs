@@ -1,0 +1,7 @@
+namespace FleetServerManager
+{
+    public class FleetGuiStatuses : System.Collections.ObjectModel.ObservableCollection<FleetGuiStatus>
+    {
+    }
+
+}

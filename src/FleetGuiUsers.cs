@@ -1,0 +1,6 @@
+namespace FleetServerManager
+{
+    public class FleetGuiUsers : System.Collections.ObjectModel.ObservableCollection<FleetGuiUser>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+using System.Windows;
+using FleetCommon;
+
+namespace FleetServerManager
+{
+}

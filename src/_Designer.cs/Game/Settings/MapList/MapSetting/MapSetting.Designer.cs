@@ -1,0 +1,4 @@
+namespace FleetServerManager
+{
+    public delegate void ListItemChanged(ServerListViewItem item);
+}
