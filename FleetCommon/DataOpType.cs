@@ -1,0 +1,10 @@
+namespace FleetCommon
+{
+    public enum DataOpType : byte
+    {
+        Clear,
+        Add,
+        Delete,
+        Change
+    }
+}

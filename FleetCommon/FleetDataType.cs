@@ -1,0 +1,9 @@
+namespace FleetCommon
+{
+    public enum FleetDataType : byte
+    {
+        NetworkList,
+        NetworkSettings,
+        NewNetworkSettings
+    }
+}

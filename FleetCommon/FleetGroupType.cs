@@ -1,0 +1,7 @@
+namespace FleetCommon
+{
+    public enum FleetGroupType : byte
+    {
+        Custom
+    }
+}

@@ -1,0 +1,9 @@
+namespace FleetCommon
+{
+    public enum LogLevel : byte
+    {
+        Error,
+        Warn,
+        Info
+    }
+}
