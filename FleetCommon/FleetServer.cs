@@ -192,11 +192,14 @@ namespace FleetCommon
             }
         }
 
+        /// <summary>
+        /// Raises a link event, unless the owner has stopped working: it may be waiting for this thread to end.
+        /// </summary>
         private void Raise(Action<FleetServer> handler)
         {
             try
             {
-                if (handler != null)
+                if (handler != null && synchronizer.IsWorking())
                     handler(this);
             }
             catch (Exception ex)

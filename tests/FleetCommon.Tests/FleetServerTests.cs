@@ -227,7 +227,9 @@ namespace FleetCommon.Tests
             {
                 var server = new FleetServer(synchronizer, "closing", client.Fleet.EndPoint);
                 var connected = new ManualResetEventSlim();
+                var disconnected = false;
                 server.Connected += s => connected.Set();
+                server.Disconnected += s => disconnected = true;
                 server.Connect();
                 Assert.True(connected.Wait(TestClient.Timeout));
 
@@ -236,6 +238,7 @@ namespace FleetCommon.Tests
 
                 Assert.True(synchronizer.IdleEvent.Wait(TestClient.Timeout));
                 Assert.False(server.IsConnected);
+                Assert.False(disconnected);
             }
         }
     }
