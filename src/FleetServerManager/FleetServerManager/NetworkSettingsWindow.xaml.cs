@@ -9,7 +9,6 @@ using System.Windows.Media;
 using FleetCommon;
 
 namespace FleetServerManager {
-	public delegate void NetworkSettingsSave(FleetGuiNetwork fleetGuiNetwork);
 	/// <summary>
 	/// Interaction logic for NetworkSettingsWindow.xaml
 	/// </summary>
@@ -76,7 +75,7 @@ namespace FleetServerManager {
 				DeviceList2.Sort("Manufacturer", ListSortDirection.Ascending);
 				StatusList.Sort("Name", ListSortDirection.Ascending);
 			} catch (Exception ex) {
-				Log.Write(LogLevel.ERROR, LogType.CURRENT, this, "NetworkSettings", ex.Message, false);
+				Log.Write(LogLevel.Error, LogType.System, this, "NetworkSettings", ex.Message);
 			}
 		}
 		protected override void OnClosed(EventArgs e) {
