@@ -76,9 +76,9 @@ namespace FendeTraService
                     new Thread(() => Serve(device)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception)
             {
-                // The network was stopped.
+                // The network was stopped, perhaps before this thread began.
             }
         }
 

@@ -70,9 +70,9 @@ namespace FendeTraService
                     new Thread(() => Serve(stream)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception)
             {
-                // The listener was stopped.
+                // The listener was stopped, perhaps before this thread began.
             }
         }
 

@@ -212,8 +212,8 @@ namespace FleetCommon.Tests
                 client.Fleet.Stop();
 
                 Assert.True(client.Fleet.IsStopping);
-                Assert.True(SpinWait.SpinUntil(() => !client.Fleet.IsConnected, TestClient.Timeout));
-                Assert.True(client.Synchronizer.IdleEvent.Signal());
+                Assert.True(SpinWait.SpinUntil(() => client.Synchronizer.IdleEvent.CurrentCount == 1, TestClient.Timeout));
+                Assert.False(client.Fleet.IsConnected);
                 Assert.Equal(0, reconnects);
             }
         }
