@@ -183,7 +183,7 @@ namespace FleetCommon
             try
             {
                 var handler = Message;
-                if (handler != null)
+                if (handler != null && synchronizer.IsWorking())
                     handler(this, message);
             }
             catch (Exception ex)

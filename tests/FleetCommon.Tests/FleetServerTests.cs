@@ -227,18 +227,25 @@ namespace FleetCommon.Tests
             {
                 var server = new FleetServer(synchronizer, "closing", client.Fleet.EndPoint);
                 var connected = new ManualResetEventSlim();
+                var listed = new ManualResetEventSlim();
                 var disconnected = false;
+                var late = false;
                 server.Connected += s => connected.Set();
                 server.Disconnected += s => disconnected = true;
+                server.Message += (s, message) => { late |= !working; listed.Set(); };
                 server.Connect();
                 Assert.True(connected.Wait(TestClient.Timeout));
+                Assert.True(listed.Wait(TestClient.Timeout));
 
                 working = false;
+                client.Fleet.CreateNetwork(new FleetNetwork { ID = Guid.NewGuid(), Name = "Broadcast while closing" });
+                client.NextNetwork(DataOpType.Add);
                 synchronizer.IdleEvent.Signal();
 
                 Assert.True(synchronizer.IdleEvent.Wait(TestClient.Timeout));
                 Assert.False(server.IsConnected);
                 Assert.False(disconnected);
+                Assert.False(late);
             }
         }
     }
