@@ -72,7 +72,7 @@ namespace FleetServerManager
                 return false;
             }
 
-            if (toDt.SelectedDate.HasValue && (item as LogRecord).dt > toDt.SelectedDate)
+            if (toDt.SelectedDate.HasValue && (item as LogRecord).dt.Date > toDt.SelectedDate)
             {
                 return false;
             }

@@ -92,7 +92,9 @@ namespace FleetServerManager {
 				FleetGuiGroup fleetGuiGroup1 = GroupList.SelectedItem as FleetGuiGroup;
 				if (fleetGuiGroup1 != null) {
 					ListViewItem listViewItem = (ListViewItem) GroupList.ItemContainerGenerator.ContainerFromItem(fleetGuiGroup1);
-					listViewItem.IsSelected = false;
+					if (listViewItem != null) {
+						listViewItem.IsSelected = false;
+					}
 				}
 				GroupList.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(SelectLastAddedGroup));
 			}
@@ -196,7 +198,9 @@ namespace FleetServerManager {
 				FleetGuiUser fleetGuiUser1 = UserList2.SelectedItem as FleetGuiUser;
 				if (fleetGuiUser1 != null) {
 					ListViewItem listViewItem = (ListViewItem)UserList2.ItemContainerGenerator.ContainerFromItem(fleetGuiUser1);
-					listViewItem.IsSelected = false;
+					if (listViewItem != null) {
+						listViewItem.IsSelected = false;
+					}
 				}
 				UserList2.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(SelectLastAddedUser));
 			}
@@ -245,7 +249,9 @@ namespace FleetServerManager {
 				FleetGuiStatus fleetGuiStatus = StatusList.SelectedItem as FleetGuiStatus;
 				if (fleetGuiStatus != null) {
 					ListViewItem listViewItem = (ListViewItem)StatusList.ItemContainerGenerator.ContainerFromItem(fleetGuiStatus);
-					listViewItem.IsSelected = false;
+					if (listViewItem != null) {
+						listViewItem.IsSelected = false;
+					}
 				}
 				StatusList.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(SelectLastAddedStatus));
 			}
