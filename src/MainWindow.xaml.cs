@@ -262,9 +262,9 @@ namespace FleetServerManager
 
                                 break;
                             }
-                            catch(Exception eee)
+                            catch(Exception ex)
                             {
-                                Log.Write(LogLevel.Error, LogType.System, this, "NetworkSettings", eee.Message);
+                                Log.Write(LogLevel.Error, LogType.System, this, "NetworkSettings", ex.Message);
                             }
                             break;
                         }
@@ -530,9 +530,9 @@ namespace FleetServerManager
         {
             try
             {
-                var windo = new ServerSettingsWindow(fleetServiceSettings);
-                windo.Owner = this;
-                windo.ShowDialog();
+                var settingsWindow = new ServerSettingsWindow(fleetServiceSettings);
+                settingsWindow.Owner = this;
+                settingsWindow.ShowDialog();
             }
             catch (Exception ex)
             {
@@ -893,9 +893,9 @@ namespace FleetServerManager
                                 //force enter login credentials
                                 Dispatcher.Invoke(new Action(() => 
                                         {
-                                            var windo = new SQLLoginSettingsWindow(fleetServiceSettings, onStart: true){ Owner = this};
-                                            windo.ShowDialog();
-                                            if(windo.DialogResult == true)
+                                            var loginWindow = new SQLLoginSettingsWindow(fleetServiceSettings, onStart: true){ Owner = this};
+                                            loginWindow.ShowDialog();
+                                            if(loginWindow.DialogResult == true)
                                             {
                                                 StartServer_OnClick(null, null);
                                             }
