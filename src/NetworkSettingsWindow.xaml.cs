@@ -288,9 +288,8 @@ namespace FleetServerManager {
 			FleetGuiUser fleetGuiUser = (FleetGuiUser)listView.SelectedItem;
 			if (fleetGuiUser != null) {
 				ListViewItem listViewItem = listView.ItemContainerGenerator.ContainerFromItem(fleetGuiUser) as ListViewItem;
-				GridViewRowPresenter gridViewRowPresenter = VisualTreeHelpers.FindChild<GridViewRowPresenter>(listViewItem);
-				Point posRelativetoDataGrid = Mouse.GetPosition(listView);
-				GridViewColumn gridViewColumn = GetColumnIndex(listView, posRelativetoDataGrid);
+				Point posRelativeToListView = Mouse.GetPosition(listView);
+				GridViewColumn gridViewColumn = GetColumnAt(listView, posRelativeToListView);
 				switch (gridViewColumn.Header.ToString()) {
 				case "Login":
 					SwitchToUserLoginEdit(listViewItem);
@@ -306,9 +305,8 @@ namespace FleetServerManager {
 			FleetGuiStatus fleetGuiStatus = (FleetGuiStatus)listView.SelectedItem;
 			if (fleetGuiStatus != null) {
 				ListViewItem listViewItem = listView.ItemContainerGenerator.ContainerFromItem(fleetGuiStatus) as ListViewItem;
-				GridViewRowPresenter gridViewRowPresenter = VisualTreeHelpers.FindChild<GridViewRowPresenter>(listViewItem);
-				Point posRelativetoDataGrid = Mouse.GetPosition(listView);
-				GridViewColumn gridViewColumn = GetColumnIndex(listView, posRelativetoDataGrid);
+				Point posRelativeToListView = Mouse.GetPosition(listView);
+				GridViewColumn gridViewColumn = GetColumnAt(listView, posRelativeToListView);
 				switch (gridViewColumn.Header.ToString()) {
 				case "Name":
 					SwitchToStatusNameEdit(listViewItem);
@@ -351,46 +349,46 @@ namespace FleetServerManager {
 			ListViewItem listViewItem = GetListViewItemFromChild(sender);
 			switch (listView.Name) {
 			case "UserList":
-				FleetGuiUser fleetGuiUser1 = (FleetGuiUser)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
-				FleetGuiGroup fleetGuiGroup1 = (FleetGuiGroup)GroupList.SelectedItem;
-				if (fleetGuiGroup1 != null && fleetGuiUser1 != null) {
+				FleetGuiUser user = (FleetGuiUser)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
+				FleetGuiGroup userGroup = (FleetGuiGroup)GroupList.SelectedItem;
+				if (userGroup != null && user != null) {
 					CheckBox checkBox = (CheckBox) sender;
-					fleetGuiGroup1.RemoveUser(fleetGuiUser1.ID);
+					userGroup.RemoveUser(user.ID);
 					if (checkBox.IsChecked != null && checkBox.IsChecked.Value) {
-						fleetGuiGroup1.AddUser(fleetGuiUser1.ID);
+						userGroup.AddUser(user.ID);
 					}
 				}
 				break;
 			case "DeviceList":
-				FleetGuiDevice fleetGuiDevice1 = (FleetGuiDevice)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
-				FleetGuiGroup fleetGuiGroup2 = (FleetGuiGroup)GroupList.SelectedItem;
-				if (fleetGuiGroup2 != null && fleetGuiDevice1 != null) {
+				FleetGuiDevice device = (FleetGuiDevice)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
+				FleetGuiGroup deviceGroup = (FleetGuiGroup)GroupList.SelectedItem;
+				if (deviceGroup != null && device != null) {
 					CheckBox checkBox = (CheckBox) sender;
-					fleetGuiGroup2.RemoveDevice(fleetGuiDevice1.ID);
+					deviceGroup.RemoveDevice(device.ID);
 					if (checkBox.IsChecked != null && checkBox.IsChecked.Value) {
-						fleetGuiGroup2.AddDevice(fleetGuiDevice1.ID);
+						deviceGroup.AddDevice(device.ID);
 					}
 				}
 				break;
 			case "GroupList2":
-				FleetGuiGroup fleetGuiGroup3 = (FleetGuiGroup)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
-				FleetGuiUser fleetGuiUser2 = (FleetGuiUser)UserList2.SelectedItem;
-				if (fleetGuiGroup3 != null && fleetGuiUser2 != null) {
+				FleetGuiGroup groupOfUser = (FleetGuiGroup)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
+				FleetGuiUser selectedUser = (FleetGuiUser)UserList2.SelectedItem;
+				if (groupOfUser != null && selectedUser != null) {
 					CheckBox checkBox = (CheckBox) sender;
-					fleetGuiGroup3.RemoveUser(fleetGuiUser2.ID);
+					groupOfUser.RemoveUser(selectedUser.ID);
 					if (checkBox.IsChecked != null && checkBox.IsChecked.Value) {
-						fleetGuiGroup3.AddUser(fleetGuiUser2.ID);
+						groupOfUser.AddUser(selectedUser.ID);
 					}
 				}
 				break;
 			case "GroupList3":
-				FleetGuiGroup fleetGuiGroup4 = (FleetGuiGroup)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
-				FleetGuiDevice fleetGuiDevice2 = (FleetGuiDevice)DeviceList2.SelectedItem;
-				if (fleetGuiGroup4 != null && fleetGuiDevice2 != null) {
+				FleetGuiGroup groupOfDevice = (FleetGuiGroup)listView.ItemContainerGenerator.ItemFromContainer(listViewItem);
+				FleetGuiDevice selectedDevice = (FleetGuiDevice)DeviceList2.SelectedItem;
+				if (groupOfDevice != null && selectedDevice != null) {
 					CheckBox checkBox = (CheckBox) sender;
-					fleetGuiGroup4.RemoveDevice(fleetGuiDevice2.ID);
+					groupOfDevice.RemoveDevice(selectedDevice.ID);
 					if (checkBox.IsChecked != null && checkBox.IsChecked.Value) {
-						fleetGuiGroup4.AddDevice(fleetGuiDevice2.ID);
+						groupOfDevice.AddDevice(selectedDevice.ID);
 					}
 				}
 				break;
@@ -448,7 +446,7 @@ namespace FleetServerManager {
 				textbox.Visibility = Visibility.Hidden;
 			}
 		}
-		GridViewColumn GetColumnIndex(ListView listView, Point point) { // Gets the GridViewColumn that was selected.
+		GridViewColumn GetColumnAt(ListView listView, Point point) { // Gets the GridViewColumn that was selected.
 
 			double total = 0;
 			GridViewColumnCollection gridViewColumnCollection = ((GridView) listView.View).Columns;
