@@ -19,13 +19,11 @@ namespace FleetServerManager
             InitializeComponent();
             EventView.ItemsSource = logRecords;
             updateList();
-            var view = (CollectionView)CollectionViewSource.GetDefaultView(EventView.ItemsSource);
-            view.Filter = applyFilter;
-            CommandBinding _cmdBindingCopy = new CommandBinding(
+            CollectionViewSource.GetDefaultView(EventView.ItemsSource).Filter = applyFilter;
+            EventView.CommandBindings.Add(new CommandBinding(
                                     ApplicationCommands.Copy,
                                     ExecuteCopy,
-                                    CanExecuteCopy);
-            EventView.CommandBindings.Add(_cmdBindingCopy);
+                                    CanExecuteCopy));
         }
 
         public void updateList()
@@ -122,11 +120,9 @@ namespace FleetServerManager
 
         private void ExecuteCopy(object target, ExecutedRoutedEventArgs e)
         {
-            GridView gridView = EventGridView;
-
             string strToCopy = string.Empty;
 
-            foreach (GridViewColumn gvc in gridView.Columns)
+            foreach (GridViewColumn gvc in EventGridView.Columns)
             {
                 strToCopy += (gvc.Header + "\t");
             }
@@ -136,7 +132,7 @@ namespace FleetServerManager
             foreach (var objectInstance in EventView.SelectedItems)
             {
                 Binding gvcBinding;
-                foreach (GridViewColumn gvc in gridView.Columns)
+                foreach (GridViewColumn gvc in EventGridView.Columns)
                 {
                     gvcBinding = gvc.DisplayMemberBinding as Binding;
                     strToCopy += (GetTargetValue(objectInstance, gvcBinding.Path.Path) + "\t");
