@@ -10,7 +10,7 @@ using Xunit;
 namespace FleetCommon.Tests
 {
     /// <summary>
-    /// The manager's jobs through FleetServer and the FendeTraService stand-in.
+    /// What the manager does through FleetServer, against the FendeTraService stand-in.
     /// </summary>
     public class FleetServerTests
     {
